@@ -48,6 +48,7 @@ namespace CpuBench
                 {
                     Globals.score = 1;
                 }
+                result.FinalScore = Globals.score;
                 // Seconds held milliseconds for the score above. It is now replaced by whole
                 // seconds, with the remainder dropped.
                 result.Seconds = sw.ElapsedMilliseconds / 1000;
