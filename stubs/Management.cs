@@ -67,11 +67,11 @@ namespace System.Management
             }
             else if (path == "Win32_PhysicalMemory")
             {
-                foreach (string node in LinuxFiles.Numbered("sys/devices/system/node", "node"))
+                foreach (KeyValuePair<int, string> node in LinuxFiles.Numbered("sys/devices/system/node", "node"))
                 {
                     ManagementObject mo = new ManagementObject();
-                    mo.Set("Capacity", LinuxFiles.Kilobytes(node + "/meminfo", "MemTotal") * 1024);
-                    mo.Set("DeviceLocator", Path.GetFileName(node));
+                    mo.Set("Capacity", LinuxFiles.Kilobytes(node.Value + "/meminfo", "MemTotal") * 1024);
+                    mo.Set("DeviceLocator", "node" + node.Key);
                     objects.Add(mo);
                 }
             }
@@ -79,12 +79,13 @@ namespace System.Management
             {
                 // An empty or missing sys/class/drm is no graphics card; card0-HDMI-A-1 and the
                 // like are connectors.
-                List<string> cards = Directory.Exists(LinuxFiles.HostPath("sys/class/drm")) ? LinuxFiles.Numbered("sys/class/drm", "card") : new List<string>();
-                foreach (string card in cards)
+                SortedDictionary<int, string> cards = Directory.Exists(LinuxFiles.HostPath("sys/class/drm")) ? LinuxFiles.Numbered("sys/class/drm", "card") : new SortedDictionary<int, string>();
+                foreach (KeyValuePair<int, string> pair in cards)
                 {
+                    string card = pair.Value;
                     ManagementObject mo = new ManagementObject();
-                    mo.Set("DeviceID", "VideoController" + (int.Parse(Path.GetFileName(card).Substring(4)) + 1));
-                    Dictionary<string, string> uevent = LinuxFiles.Pairs(card + "/device/uevent", '=');
+                    mo.Set("DeviceID", "VideoController" + (pair.Key + 1));
+                    Dictionary<string, string> uevent = LinuxFiles.Pairs(LinuxFiles.Lines(card + "/device/uevent"), '=');
                     mo.Set("Name", LinuxFiles.Find(uevent, "PCI_ID"));
                     mo.Set("InstalledDisplayDrivers", LinuxFiles.Find(uevent, "DRIVER"));
                     if (File.Exists(LinuxFiles.HostPath(card + "/device/mem_info_vram_total")))
@@ -208,6 +209,11 @@ namespace System.Management
             return Path.Combine(Environment.GetEnvironmentVariable("HOST_ROOT") ?? "/", path);
         }
 
+        public static string[] Lines(string path)
+        {
+            return File.ReadAllLines(HostPath(path));
+        }
+
         public static string Read(string path)
         {
             return File.ReadAllText(HostPath(path)).Trim();
@@ -218,7 +224,7 @@ namespace System.Management
         /// </summary>
         public static ulong Kilobytes(string path, string key)
         {
-            foreach (string line in File.ReadAllLines(HostPath(path)))
+            foreach (string line in Lines(path))
             {
                 int at = line.IndexOf(key + ":");
                 if (at >= 0)
@@ -230,17 +236,18 @@ namespace System.Management
         }
 
         /// <summary>
-        /// The "key separator value" lines of a file; the first of a repeated key is kept.
+        /// The "key separator value" lines; the first of a repeated key is kept.
         /// </summary>
-        public static Dictionary<string, string> Pairs(string path, char separator)
+        public static Dictionary<string, string> Pairs(string[] lines, char separator)
         {
             Dictionary<string, string> pairs = new Dictionary<string, string>();
-            foreach (string line in File.ReadAllLines(HostPath(path)))
+            foreach (string line in lines)
             {
                 int at = line.IndexOf(separator);
-                if (at > 0 && !pairs.ContainsKey(line.Substring(0, at).Trim()))
+                string key = at > 0 ? line.Substring(0, at).Trim() : null;
+                if (key != null && !pairs.ContainsKey(key))
                 {
-                    pairs[line.Substring(0, at).Trim()] = line.Substring(at + 1).Trim();
+                    pairs[key] = line.Substring(at + 1).Trim();
                 }
             }
             return pairs;
@@ -254,9 +261,9 @@ namespace System.Management
         }
 
         /// <summary>
-        /// The entries of a folder named prefix and a number, in order of number.
+        /// The entries of a folder named prefix and a number, by that number.
         /// </summary>
-        public static List<string> Numbered(string folder, string prefix)
+        public static SortedDictionary<int, string> Numbered(string folder, string prefix)
         {
             SortedDictionary<int, string> found = new SortedDictionary<int, string>();
             foreach (string entry in Directory.GetFileSystemEntries(HostPath(folder), prefix + "*"))
@@ -268,7 +275,7 @@ namespace System.Management
                     found[number] = folder + "/" + name;
                 }
             }
-            return new List<string>(found.Values);
+            return found;
         }
 
         /// <summary>
@@ -279,7 +286,7 @@ namespace System.Management
             List<KeyValuePair<int, uint>> caches = new List<KeyValuePair<int, uint>>();
             if (Directory.Exists(HostPath(CacheFolder)))
             {
-                foreach (string index in Numbered(CacheFolder, "index"))
+                foreach (string index in Numbered(CacheFolder, "index").Values)
                 {
                     caches.Add(new KeyValuePair<int, uint>(int.Parse(Read(index + "/level")), uint.Parse(Read(index + "/size").TrimEnd('K'))));
                 }
@@ -293,9 +300,10 @@ namespace System.Management
         public static ManagementObject Processor()
         {
             // The first of each key is the first block's.
-            Dictionary<string, string> first = Pairs("proc/cpuinfo", ':');
+            string[] cpuinfo = Lines("proc/cpuinfo");
+            Dictionary<string, string> first = Pairs(cpuinfo, ':');
             uint processors = 0;
-            foreach (string line in File.ReadAllLines(HostPath("proc/cpuinfo")))
+            foreach (string line in cpuinfo)
             {
                 if (line.Split(':')[0].Trim() == "processor")
                 {

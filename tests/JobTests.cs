@@ -52,7 +52,7 @@ namespace Hardwarehelpers.Tests
             return text;
         }
 
-        private static string[] Nodes = new string[]
+        private static readonly string[] Nodes = new string[]
         {
             "sys/devices/system/node/node0/meminfo", "Node 0 MemTotal:        4194304 kB\nNode 0 MemFree:  1000 kB\n",
             "sys/devices/system/node/node1/meminfo", "Node 1 MemTotal:        2097152 kB\n",
