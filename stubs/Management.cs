@@ -1,15 +1,17 @@
 // Stand-in for Windows Management Instrumentation (System.Management), which Linux lacks. It
 // answers the four WMI classes this program asks for (Win32_Processor, Win32_CacheMemory,
 // Win32_PhysicalMemory, Win32_VideoController) from Linux's proc and sys files, read under the
-// folder that the environment variable HOST_ROOT names, else under /.
+// folder that the environment variable HOST_ROOT names, else under /. Its classes hold nothing
+// to release, so their Dispose is Component's own.
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 
 namespace System.Management
 {
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : Component
     {
         private readonly string query;
 
@@ -35,7 +37,7 @@ namespace System.Management
         }
     }
 
-    public class ManagementClass
+    public class ManagementClass : Component
     {
         private readonly string path;
 
@@ -103,7 +105,7 @@ namespace System.Management
         }
     }
 
-    public class ManagementObjectCollection : IEnumerable<ManagementObject>
+    public class ManagementObjectCollection : Component, IEnumerable<ManagementObject>
     {
         private readonly List<ManagementObject> objects;
 
@@ -123,7 +125,7 @@ namespace System.Management
         }
     }
 
-    public class ManagementObject
+    public class ManagementObject : Component
     {
         // Alphabetical order of name, as WMI gives the properties.
         private readonly SortedDictionary<string, object> values = new SortedDictionary<string, object>(StringComparer.Ordinal);

@@ -2,11 +2,12 @@
 // "Memory" / "Available MBytes" is MemAvailable of Linux's proc/meminfo, read under the folder
 // that HOST_ROOT names, else under /. Every other counter goes on to Mono's own.
 extern alias mono;
+using System.ComponentModel;
 using System.Management;
 
 namespace System.Diagnostics
 {
-    public class PerformanceCounter
+    public class PerformanceCounter : Component
     {
         // Kept per object, so that a rate counter keeps its first sample.
         private mono::System.Diagnostics.PerformanceCounter counter;
@@ -36,6 +37,15 @@ namespace System.Diagnostics
                 counter = new mono::System.Diagnostics.PerformanceCounter(CategoryName, CounterName, InstanceName ?? string.Empty);
             }
             return counter.NextValue();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && counter != null)
+            {
+                counter.Dispose();
+            }
+            base.Dispose(disposing);
         }
     }
 }

@@ -7,6 +7,8 @@ namespace CpuBench
 {
     public class Cpu_Bench_Test
     {
+        private static readonly object counterLock = new object();
+
         /// <summary>
         /// Sums the root-th root of every integer from 1 to 9,999,999, computed as exp(ln(i)/root).
         /// The 250 ms sleep adds a fixed wait to every call.
@@ -19,7 +21,10 @@ namespace CpuBench
                 result += Math.Exp(Math.Log(i) / root);
             }
             System.Threading.Thread.Sleep(250);
-            Globals.counter++;
+            lock (counterLock)
+            {
+                Globals.counter++;
+            }
             return result;
         }
         /// <summary>

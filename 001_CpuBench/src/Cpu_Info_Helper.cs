@@ -16,7 +16,8 @@ namespace CpuBench
         {
             ManagementObjectSearcher searcher = new ManagementObjectSearcher("select * from Win32_VideoController");
             GpuInfos gpus = new GpuInfos();
-            foreach (ManagementObject mo in searcher.Get())
+            ManagementObjectCollection collection = searcher.Get();
+            foreach (ManagementObject mo in collection)
             {
                 Gpu gpu = new Gpu
                 {
@@ -60,7 +61,10 @@ namespace CpuBench
                     gpu.VideoMemoryType = mo["VideoMemoryType"].ToString();
                 }
                 gpus.gpus.Add(gpu);
+                mo.Dispose();
             }
+            collection.Dispose();
+            searcher.Dispose();
             return gpus;
         }
 
@@ -75,7 +79,8 @@ namespace CpuBench
             {
                 info.OS = getOSInfo();
                 ManagementObjectSearcher searcher = new ManagementObjectSearcher("select * from Win32_Processor");
-                foreach (ManagementObject mo in searcher.Get())
+                ManagementObjectCollection collection = searcher.Get();
+                foreach (ManagementObject mo in collection)
                 {
                     foreach (PropertyData property in mo.Properties)
                     {
@@ -141,11 +146,15 @@ namespace CpuBench
                             info.ThreadCount = property.Value.ToString();
                         }
                     }
+                    mo.Dispose();
                 }
+                collection.Dispose();
+                searcher.Dispose();
                 searcher = new ManagementObjectSearcher("select * from Win32_CacheMemory");
+                collection = searcher.Get();
                 // Each cache object's level flags start false. A MaxCacheSize seen before Level in
                 // the property order is therefore ignored.
-                foreach (ManagementObject mo in searcher.Get())
+                foreach (ManagementObject mo in collection)
                 {
                     bool isL3 = false;
                     bool isL4 = false;
@@ -175,7 +184,10 @@ namespace CpuBench
                             info.Advanced.CacheL2 = property.Value.ToString();
                         }
                     }
+                    mo.Dispose();
                 }
+                collection.Dispose();
+                searcher.Dispose();
                 info.TotalSystemRam = getTotalRam();
                 info.Success = true;
             }
@@ -220,10 +232,14 @@ namespace CpuBench
                 string query = "SELECT Capacity FROM Win32_PhysicalMemory";
                 ManagementObjectSearcher searcher = new ManagementObjectSearcher(query);
                 ulong totalMemory = 0;
-                foreach (ManagementObject item in searcher.Get())
+                ManagementObjectCollection collection = searcher.Get();
+                foreach (ManagementObject item in collection)
                 {
                     totalMemory += Convert.ToUInt64(item.Properties["Capacity"].Value);
+                    item.Dispose();
                 }
+                collection.Dispose();
+                searcher.Dispose();
                 ulong result = totalMemory / 1024 / 1024;
                 return result.ToString() + " MB";
             }

@@ -44,8 +44,11 @@ namespace RamBench
                         oneInfo.RamData.Add(actual);
                     }
                     model.Rams.Add(oneInfo);
+                    one.Dispose();
                 }
+                collection.Dispose();
             }
+            mClass.Dispose();
             return model;
         }
 

@@ -31,6 +31,7 @@ namespace RamBench
             // now matches task manager reading 
             //cpu Value
             int val2 = Convert.ToInt32(cpuCounter.NextValue());
+            cpuCounter.Dispose();
             //Ram Available
             PerformanceCounter ramCounter = new PerformanceCounter("Memory", "Available MBytes");
 
@@ -38,10 +39,14 @@ namespace RamBench
             string query = "SELECT Capacity FROM Win32_PhysicalMemory";
             ManagementObjectSearcher search = new ManagementObjectSearcher(query);
             UInt64 tot_size = 0;  // byte size
-            foreach (ManagementObject item in search.Get())
+            ManagementObjectCollection collection = search.Get();
+            foreach (ManagementObject item in collection)
             {
                 tot_size += Convert.ToUInt64(item.Properties["Capacity"].Value);
+                item.Dispose();
             }
+            collection.Dispose();
+            search.Dispose();
             // Sums module capacities in bytes, then to MB: two 4294967296-byte modules give 8192.
             var tot_size_mb = tot_size / 1024 / 1024; // MB size
 
@@ -50,6 +55,7 @@ namespace RamBench
             // Reads the counter again, so used MB can differ slightly from the available value in
             // s.
             string u = (tot_size_mb - ramCounter.NextValue()).ToString();
+            ramCounter.Dispose();
             List<string> ret = new List<string>();
             ret.Add(s);
             ret.Add(t);
