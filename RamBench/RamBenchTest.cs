@@ -77,18 +77,18 @@ namespace RamBench
                 ram.Add("A");
 
                 Object[] ramtestingAString = ram.ToArray();
-                Object[] whArray = new object[ramtestingAString.Length];
+                Object[] firstEntry = new object[ramtestingAString.Length];
                 for (int j = 0; j < ramtestingAString.Length; j++)
                 {
-                    whArray[j] = Convert.ChangeType(ramtestingAString[j], typeof(String));
+                    firstEntry[j] = ramtestingAString[j];
                 }
-                Object[] toRamtest = whArray;
-                var heh1 = new List<Object>();
-                var heh2 = new List<Object>();
-                var heh3 = new List<Object>();
-                var heh4 = new List<Object>();
-                var heh5 = new List<Object>();
-                var heh6 = new List<Object>();
+                Object[] toRamtest = firstEntry;
+                var entries1 = new List<Object>();
+                var entries2 = new List<Object>();
+                var entries3 = new List<Object>();
+                var entries4 = new List<Object>();
+                var entries5 = new List<Object>();
+                var entries6 = new List<Object>();
                 while (true)
                 {
                     toRamtest[0] = "A";
@@ -97,50 +97,50 @@ namespace RamBench
                     // values above int.MaxValue, which ends the test with -1.
                     if (Convert.ToInt32(Globals.Total) - Globals.leeway > Convert.ToInt32(Globals.Used))
                     {
-                        int ss = 0;
+                        int lastFull = 0;
                         try
                         {
-                            // The checks run in order so ss ends as the highest full list, and
-                            // each new entry goes to the list after it; six lists cap the total
-                            // near 6 x 134000000 entries.
-                            if (heh1.Count > 134000000) { ss = 1; }
-                            if (heh2.Count > 134000000) { ss = 2; }
-                            if (heh3.Count > 134000000) { ss = 3; }
-                            if (heh4.Count > 134000000) { ss = 4; }
-                            if (heh5.Count > 134000000) { ss = 5; }
-                            if (heh6.Count > 134000000) { ss = 6; }
+                            // The checks run in order so lastFull ends as the highest full list,
+                            // and each new entry goes to the list after it; six lists cap the
+                            // total near 6 x 134000000 entries.
+                            if (entries1.Count > 134000000) { lastFull = 1; }
+                            if (entries2.Count > 134000000) { lastFull = 2; }
+                            if (entries3.Count > 134000000) { lastFull = 3; }
+                            if (entries4.Count > 134000000) { lastFull = 4; }
+                            if (entries5.Count > 134000000) { lastFull = 5; }
+                            if (entries6.Count > 134000000) { lastFull = 6; }
                         }
                         catch
                         {
 
                         }
-                        if (ss == 0)
+                        if (lastFull == 0)
                         {
-                            heh1.Add(toRamtest);
+                            entries1.Add(toRamtest);
                         }
-                        if (ss == 1)
+                        if (lastFull == 1)
                         {
-                            heh2.Add(toRamtest);
+                            entries2.Add(toRamtest);
                         }
-                        if (ss == 2)
+                        if (lastFull == 2)
                         {
-                            heh3.Add(toRamtest);
+                            entries3.Add(toRamtest);
                         }
-                        if (ss == 3)
+                        if (lastFull == 3)
                         {
-                            heh4.Add(toRamtest);
+                            entries4.Add(toRamtest);
                         }
-                        if (ss == 4)
+                        if (lastFull == 4)
                         {
-                            heh5.Add(toRamtest);
+                            entries5.Add(toRamtest);
                         }
-                        if (ss == 5)
+                        if (lastFull == 5)
                         {
-                            heh6.Add(toRamtest);
+                            entries6.Add(toRamtest);
                         }
                         // All six lists are past the cap, so filling stops even though memory is
                         // still below the margin.
-                        if (ss == 6)
+                        if (lastFull == 6)
                         {
                             break;
                         }
@@ -153,25 +153,25 @@ namespace RamBench
                     // stored array is distinct and only the first holds the string.
                     toRamtest = new object[] { toRamtest };
                 }
-                long h1C = heh1.Count;
-                long h2C = heh2.Count;
-                long h3C = heh3.Count;
-                long h4C = heh4.Count;
-                long h5C = heh5.Count;
-                long h6C = heh6.Count;
+                long entries1Count = entries1.Count;
+                long entries2Count = entries2.Count;
+                long entries3Count = entries3.Count;
+                long entries4Count = entries4.Count;
+                long entries5Count = entries5.Count;
+                long entries6Count = entries6.Count;
                 // Computed before the check so progress can be shown as goodReturns plus
                 // errorReturns out of totalAll.
-                Globals.totalAll = h1C + h2C + h3C + h4C + h5C + h6C;
-                int ih = 0;
-                if (h1C > 0)
+                Globals.totalAll = entries1Count + entries2Count + entries3Count + entries4Count + entries5Count + entries6Count;
+                int sinceSleep = 0;
+                if (entries1Count > 0)
                 {
-                    foreach (Object[] xx in heh1)
+                    foreach (Object[] entry in entries1)
                     {
-                        ih++;
+                        sinceSleep++;
                         // Only the first array stored holds "A" at index 0; every later one holds
                         // an array whose ToString is the type name, so it is counted under
                         // errorReturns.
-                        if (xx[0].ToString() == "A")
+                        if (entry[0].ToString() == "A")
                         {
                             Globals.goodReturns = Globals.goodReturns + 1;
                         }
@@ -179,22 +179,22 @@ namespace RamBench
                         {
                             Globals.errorReturns = Globals.errorReturns + 1;
                         }
-                        // Sleeps 1 ms every few thousand entries to yield the CPU; ih carries over
-                        // between lists, so after the first list a later threshold may be hit late
-                        // or missed.
-                        if (ih == 3501)
+                        // Sleeps 1 ms every few thousand entries to yield the CPU; sinceSleep
+                        // carries over between lists, so after the first list a later threshold
+                        // may be hit late or missed.
+                        if (sinceSleep == 3501)
                         {
-                            ih = 0;
+                            sinceSleep = 0;
                             Thread.Sleep(1);
                         }
                     }
                 }
-                if (h2C > 0)
+                if (entries2Count > 0)
                 {
-                    foreach (Object[] xx in heh2)
+                    foreach (Object[] entry in entries2)
                     {
-                        ih++;
-                        if (xx[0].ToString() == "A")
+                        sinceSleep++;
+                        if (entry[0].ToString() == "A")
                         {
                             Globals.goodReturns = Globals.goodReturns + 1;
                         }
@@ -202,19 +202,19 @@ namespace RamBench
                         {
                             Globals.errorReturns = Globals.errorReturns + 1;
                         }
-                        if (ih == 4500)
+                        if (sinceSleep == 4500)
                         {
-                            ih = 0;
+                            sinceSleep = 0;
                             Thread.Sleep(1);
                         }
                     }
                 }
-                if (h3C > 0)
+                if (entries3Count > 0)
                 {
-                    foreach (Object[] xx in heh3)
+                    foreach (Object[] entry in entries3)
                     {
-                        ih++;
-                        if (xx[0].ToString() == "A")
+                        sinceSleep++;
+                        if (entry[0].ToString() == "A")
                         {
                             Globals.goodReturns = Globals.goodReturns + 1;
                         }
@@ -222,19 +222,19 @@ namespace RamBench
                         {
                             Globals.errorReturns = Globals.errorReturns + 1;
                         }
-                        if (ih == 5000)
+                        if (sinceSleep == 5000)
                         {
-                            ih = 0;
+                            sinceSleep = 0;
                             Thread.Sleep(1);
                         }
                     }
                 }
-                if (h4C > 0)
+                if (entries4Count > 0)
                 {
-                    foreach (Object[] xx in heh4)
+                    foreach (Object[] entry in entries4)
                     {
-                        ih++;
-                        if (xx[0].ToString() == "A")
+                        sinceSleep++;
+                        if (entry[0].ToString() == "A")
                         {
                             Globals.goodReturns = Globals.goodReturns + 1;
                         }
@@ -242,19 +242,19 @@ namespace RamBench
                         {
                             Globals.errorReturns = Globals.errorReturns + 1;
                         }
-                        if (ih == 5000)
+                        if (sinceSleep == 5000)
                         {
-                            ih = 0;
+                            sinceSleep = 0;
                             Thread.Sleep(1);
                         }
                     }
                 }
-                if (h5C > 0)
+                if (entries5Count > 0)
                 {
-                    foreach (Object[] xx in heh5)
+                    foreach (Object[] entry in entries5)
                     {
-                        ih++;
-                        if (xx[0].ToString() == "A")
+                        sinceSleep++;
+                        if (entry[0].ToString() == "A")
                         {
                             Globals.goodReturns = Globals.goodReturns + 1;
                         }
@@ -262,19 +262,19 @@ namespace RamBench
                         {
                             Globals.errorReturns = Globals.errorReturns + 1;
                         }
-                        if (ih == 5000)
+                        if (sinceSleep == 5000)
                         {
-                            ih = 0;
+                            sinceSleep = 0;
                             Thread.Sleep(1);
                         }
                     }
                 }
-                if (h6C > 0)
+                if (entries6Count > 0)
                 {
-                    foreach (Object[] xx in heh6)
+                    foreach (Object[] entry in entries6)
                     {
-                        ih++;
-                        if (xx[0].ToString() == "A")
+                        sinceSleep++;
+                        if (entry[0].ToString() == "A")
                         {
                             Globals.goodReturns = Globals.goodReturns + 1;
                         }
@@ -282,20 +282,20 @@ namespace RamBench
                         {
                             Globals.errorReturns = Globals.errorReturns + 1;
                         }
-                        if (ih == 5000)
+                        if (sinceSleep == 5000)
                         {
-                            ih = 0;
+                            sinceSleep = 0;
                             Thread.Sleep(1);
                         }
                     }
                 }
-                heh1.Clear();
-                heh2.Clear();
-                heh3.Clear();
-                heh4.Clear();
-                heh5.Clear();
-                heh6.Clear();
-                heh6.Clear();
+                entries1.Clear();
+                entries2.Clear();
+                entries3.Clear();
+                entries4.Clear();
+                entries5.Clear();
+                entries6.Clear();
+                entries6.Clear();
                 Globals.ramTestResult = 1;
             }
             catch
