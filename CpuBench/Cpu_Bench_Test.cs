@@ -40,7 +40,7 @@ namespace CpuBench
                 sw = Stopwatch.StartNew();
                 Parallel.For(2, 600, i =>
                 {
-                    double total = SumRootN(i);
+                    SumRootN(i);
                 });
                 result.Seconds = sw.ElapsedMilliseconds;
                 result.Date = DateTime.Now;

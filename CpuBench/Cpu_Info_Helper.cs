@@ -19,9 +19,7 @@ namespace CpuBench
             ManagementObjectCollection collection = searcher.Get();
             foreach (ManagementObject mo in collection)
             {
-                Gpu gpu = new Gpu
-                {
-                };
+                Gpu gpu = new Gpu();
                 if (mo["Name"] != null)
                 {
                     gpu.Name = mo["Name"].ToString();

@@ -33,13 +33,11 @@ namespace RamBench
                     foreach (PropertyData info in one.Properties)
                     {
                         var actual = new ActualInfo();
-                        string description = info.Name;
-                        actual.Description = description;
+                        actual.Description = info.Name;
                         // A null WMI value leaves Value as the empty string set by ActualInfo.
                         if (info.Value != null)
                         {
-                            string value = info.Value.ToString();
-                            actual.Value = value;
+                            actual.Value = info.Value.ToString();
                         }
                         oneInfo.RamData.Add(actual);
                     }

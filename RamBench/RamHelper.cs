@@ -30,7 +30,7 @@ namespace RamBench
             System.Threading.Thread.Sleep(500);
             // now matches task manager reading 
             //cpu Value
-            int val2 = Convert.ToInt32(cpuCounter.NextValue());
+            int cpuValue = Convert.ToInt32(cpuCounter.NextValue());
             cpuCounter.Dispose();
             //Ram Available
             PerformanceCounter ramCounter = new PerformanceCounter("Memory", "Available MBytes");
@@ -50,17 +50,16 @@ namespace RamBench
             // Sums module capacities in bytes, then to MB: two 4294967296-byte modules give 8192.
             var tot_size_mb = tot_size / 1024 / 1024; // MB size
 
-            string s = ramCounter.NextValue().ToString();
-            string t = tot_size_mb.ToString();
-            // Reads the counter again, so used MB can differ slightly from the available value in
-            // s.
-            string u = (tot_size_mb - ramCounter.NextValue()).ToString();
+            string available = ramCounter.NextValue().ToString();
+            string total = tot_size_mb.ToString();
+            // Reads the counter again, so used MB can differ slightly from the value in available.
+            string used = (tot_size_mb - ramCounter.NextValue()).ToString();
             ramCounter.Dispose();
             List<string> ret = new List<string>();
-            ret.Add(s);
-            ret.Add(t);
-            ret.Add(u);
-            ret.Add(val2.ToString());
+            ret.Add(available);
+            ret.Add(total);
+            ret.Add(used);
+            ret.Add(cpuValue.ToString());
             return ret;
         }
     }
